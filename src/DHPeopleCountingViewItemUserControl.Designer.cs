@@ -68,7 +68,6 @@ namespace DHPeopleCounting.Client
             // 
             this.endDateTimePicker.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left) 
             | System.Windows.Forms.AnchorStyles.Right)));
-            this.endDateTimePicker.CalendarMonthBackground = System.Drawing.Color.Transparent;
             this.endDateTimePicker.CalendarTitleBackColor = System.Drawing.Color.Transparent;
             this.endDateTimePicker.Format = System.Windows.Forms.DateTimePickerFormat.Custom;
             this.endDateTimePicker.Location = new System.Drawing.Point(111, 79);
@@ -90,7 +89,6 @@ namespace DHPeopleCounting.Client
             // 
             this.startDateTimePicker.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left) 
             | System.Windows.Forms.AnchorStyles.Right)));
-            this.startDateTimePicker.CalendarMonthBackground = System.Drawing.Color.Transparent;
             this.startDateTimePicker.CalendarTitleBackColor = System.Drawing.Color.Transparent;
             this.startDateTimePicker.Format = System.Windows.Forms.DateTimePickerFormat.Custom;
             this.startDateTimePicker.Location = new System.Drawing.Point(111, 48);
