@@ -30,6 +30,7 @@ namespace DHPeopleCounting
         public override List<ViewItemPlugin> ViewItemPlugins { get; } = new List<ViewItemPlugin>
         {
             new DHPeopleCountingViewItemPlugin(() => new DHPeopleCountingViewItemUserControl()),
+            new DHPeopleCountingViewItemPlugin(() => new DHPeopleCountingChartViewItemUserControl()),
         };
     }
 }

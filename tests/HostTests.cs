@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using ClientHost;
@@ -106,11 +108,12 @@ namespace DHPeopleCounting.Tests
         }
 
         [Fact]
-        public void HostCreatesAndInitsTheSearchPanelThroughTheDefinition()
+        public void HostCreatesAndInitsBothViewItemsThroughTheDefinition()
         {
             StartCamera("Entrance,1,Line,2026-11-20T08:10:00Z,1,2,0");
             OpenHost("Entrance", "2026-11-20T08:00:00Z", "2026-11-20T09:00:00Z", Line, Daily);
             Assert.IsType<DHPeopleCountingViewItemUserControl>(_host.ViewItems[0]);
+            Assert.IsType<DHPeopleCountingChartViewItemUserControl>(_host.ViewItems[1]);
             Assert.Equal("Entrance", Find<Button>("selectCameraButton").Text);
         }
 
@@ -217,6 +220,29 @@ namespace DHPeopleCounting.Tests
             EnvironmentManager.Instance.SendMessage(new Message(MessageId.Control.DriverResponse, new DriverResponseData { Success = true, Response = "<GetPeopleCountResultResponse>" }));
             Assert.Equal("Search failed", Find<Label>("notificationLbl").Text);
             Assert.True(Find<Button>("searchBtn").Enabled);
+        }
+
+        [Fact]
+        public void ChartViewDrawsTheSeriesItIsSentAndClearsOnTheEmptyMessage()
+        {
+            OpenHost(null, "2026-11-20T08:00:00Z", "2026-11-20T09:00:00Z", Line, Daily);
+            var chart = _host.ViewItems[1];
+            Func<int, int, int[]> drawnColumnPixels = (inValue, outValue) =>
+            {
+                var series = new[] { inValue, outValue }.Select(v => new ObservableCollection<KeyValuePair<string, int>> { new KeyValuePair<string, int>("11/20 08:00", v) });
+                EnvironmentManager.Instance.SendMessage(new Message(DHPeopleCountingDefinition.SearchPeopleCountData,
+                    inValue < 0 ? null : new PluginIntenalData.PeopleCountData(0, "2026/11/20 08:00-2026/11/20 09:00", series.ToList())));
+                using (var bitmap = new Bitmap(chart.Width, chart.Height))
+                {
+                    chart.DrawToBitmap(bitmap, chart.ClientRectangle);
+                    var pixels = Enumerable.Range(0, bitmap.Width * bitmap.Height).Select(i => bitmap.GetPixel(i % bitmap.Width, i / bitmap.Width).ToArgb()).ToList();
+                    return new[] { Color.SteelBlue, Color.DarkOrange }.Select(c => pixels.Count(p => p == c.ToArgb())).ToArray();
+                }
+            };
+
+            var drawn = drawnColumnPixels(8, 2);
+            Assert.True(drawn[0] > drawn[1] && drawn[1] > 0);
+            Assert.Equal(new[] { 0, 0 }, drawnColumnPixels(-1, -1));
         }
 
         [Fact]
