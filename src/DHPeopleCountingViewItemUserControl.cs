@@ -63,9 +63,9 @@ namespace DHPeopleCounting.Client
             startDateTimePicker.CustomFormat = "yyyy/MM/dd HH:mm";
             endDateTimePicker.CustomFormat = "yyyy/MM/dd HH:mm";
             var datetimeNow = DateTime.Now;
-            // Removes only the minutes, keeping seconds. For example, 14:37:22 becomes 14:00:22
-            // and the start becomes 13:00:22.
-            endDateTimePicker.Value = datetimeNow.AddMinutes(-datetimeNow.Minute);// to get minute hour back to 0
+            // The top of the current hour. For example, 14:37:22 becomes 14:00:00 and the start
+            // becomes 13:00:00.
+            endDateTimePicker.Value = datetimeNow.Date.AddHours(datetimeNow.Hour);// to get minute hour back to 0
             startDateTimePicker.Value = endDateTimePicker.Value.AddHours(-1);
 
             //RuleType
@@ -210,7 +210,7 @@ namespace DHPeopleCounting.Client
                     // Builds one zero-valued slot per hour, labelled at the top of the hour. For
                     // example, a start at 13:20 and an end at 16:05 give four slots: 13:00, 14:00,
                     // 15:00 and 16:00. Hours with no device data still appear as zero.
-                    for (var i = 0; i <= (endDateTimePicker.Value.Hour - startDateTimePicker.Value.Hour); ++i)
+                    for (var i = 0; i <= (endDateTimePicker.Value - startDateTimePicker.Value.Date.AddHours(startDateTimePicker.Value.Hour)).TotalHours; ++i)
                     {
                         peopleGreater0List.Add(new KeyValuePair<string, int>(new DateTime(startDateTimePicker.Value.Year,
                             startDateTimePicker.Value.Month,
@@ -238,7 +238,7 @@ namespace DHPeopleCounting.Client
                 {
                     // Builds one zero-valued slot per day, labelled "MM/dd", from the start day up
                     // to the end day.
-                    for (var i = 0; i <= (endDateTimePicker.Value.Day - startDateTimePicker.Value.Day); ++i)
+                    for (var i = 0; i <= (endDateTimePicker.Value.Date - startDateTimePicker.Value.Date).TotalDays; ++i)
                     {
                         peopleGreater0List.Add(new KeyValuePair<string, int>(new DateTime(startDateTimePicker.Value.Year,
                             startDateTimePicker.Value.Month,
@@ -378,11 +378,11 @@ namespace DHPeopleCounting.Client
                                 {
                                     if ((string)reportTypeCbx.SelectedItem == DailyReport)
                                     {
-                                        // Finds the slot by hour text. For example, local hour 14
-                                        // searches for "14:", which matches "05/12 14:00". If no
-                                        // slot matches, First throws and the outer catch reports
-                                        // "Search failed".
-                                        var index = peopleGreater0List.IndexOf(peopleGreater0List.First(p => p.Key.Contains(dataPoint.DateTime.ToLocalTime().Hour.ToString() + ":")));
+                                        // Finds the slot by date and hour. For example, local
+                                        // 05/12 14:00 searches for "05/12 14", which matches
+                                        // "05/12 14:00". If no slot matches, First throws and the
+                                        // outer catch reports "Search failed".
+                                        var index = peopleGreater0List.IndexOf(peopleGreater0List.First(p => p.Key.StartsWith(dataPoint.DateTime.ToLocalTime().ToString("MM/dd HH"))));
                                         peopleGreater0List.RemoveAt(index);
                                         // Replaces the slot in place so the slot order and count
                                         // stay aligned between the two regional lists.
@@ -400,7 +400,7 @@ namespace DHPeopleCounting.Client
                                 {
                                     if ((string)reportTypeCbx.SelectedItem == DailyReport)
                                     {
-                                        var index = peopleGreaterLimitList.IndexOf(peopleGreaterLimitList.First(p => p.Key.Contains(dataPoint.DateTime.ToLocalTime().Hour.ToString() + ":")));
+                                        var index = peopleGreaterLimitList.IndexOf(peopleGreaterLimitList.First(p => p.Key.StartsWith(dataPoint.DateTime.ToLocalTime().ToString("MM/dd HH"))));
                                         peopleGreaterLimitList.RemoveAt(index);
                                         peopleGreaterLimitList.Insert(index, new KeyValuePair<string, int>(dataPoint.DateTime.ToLocalTime().ToString("MM/dd HH:mm"), (int)dataPoint.OutsideSubtotal));
                                     }
@@ -462,7 +462,7 @@ namespace DHPeopleCounting.Client
                                 {
                                     if ((string)reportTypeCbx.SelectedItem == DailyReport)
                                     {
-                                        var index = peopleGreater0List.IndexOf(peopleGreater0List.First(p => p.Key.Contains(dataPoint.DateTime.ToLocalTime().Hour.ToString() + ":")));
+                                        var index = peopleGreater0List.IndexOf(peopleGreater0List.First(p => p.Key.StartsWith(dataPoint.DateTime.ToLocalTime().ToString("MM/dd HH"))));
                                         peopleGreater0List.RemoveAt(index);
                                         peopleGreater0List.Insert(index, new KeyValuePair<string, int>(dataPoint.DateTime.ToLocalTime().ToString("MM/dd HH:mm"), (int)dataPoint.OutsideSubtotal));
                                     }
@@ -477,7 +477,7 @@ namespace DHPeopleCounting.Client
                                 {
                                     if ((string)reportTypeCbx.SelectedItem == DailyReport)
                                     {
-                                        var index = peopleGreaterLimitList.IndexOf(peopleGreaterLimitList.First(p => p.Key.Contains(dataPoint.DateTime.ToLocalTime().Hour.ToString() + ":")));
+                                        var index = peopleGreaterLimitList.IndexOf(peopleGreaterLimitList.First(p => p.Key.StartsWith(dataPoint.DateTime.ToLocalTime().ToString("MM/dd HH"))));
                                         peopleGreaterLimitList.RemoveAt(index);
                                         peopleGreaterLimitList.Insert(index, new KeyValuePair<string, int>(dataPoint.DateTime.ToLocalTime().ToString("MM/dd HH:mm"), (int)dataPoint.OutsideSubtotal));
                                     }

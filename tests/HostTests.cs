@@ -179,8 +179,41 @@ namespace DHPeopleCounting.Tests
 
             var data = Search();
             Assert.Equal(30, data.ResidenceTime);
-            Assert.Equal(Expected("MM/dd HH:mm", "2026-11-20T09:00:00Z", 5, "2026-11-20T10:00:00Z", 2, "2026-11-20T11:00:00Z", 0), Points(data.ChartDatas[0]));
-            Assert.Equal(Expected("MM/dd HH:mm", "2026-11-20T09:00:00Z", 3, "2026-11-20T10:00:00Z", 4, "2026-11-20T11:00:00Z", 0), Points(data.ChartDatas[1]));
+            Assert.Equal(3, data.ChartDatas[0].Count);
+            Assert.Equal(Expected("MM/dd HH:mm", "2026-11-20T09:00:00Z", 5, "2026-11-20T10:00:00Z", 2), Points(data.ChartDatas[0].Where(p => p.Value != 0)));
+            Assert.Equal(Expected("MM/dd HH:mm", "2026-11-20T09:00:00Z", 3, "2026-11-20T10:00:00Z", 4), Points(data.ChartDatas[1].Where(p => p.Value != 0)));
+        }
+
+        [Fact]
+        public void RegionalDailySearchAcrossMidnightFillsEachHourOfTheRange()
+        {
+            StartCamera(
+                "Hall,2,Region,2026-11-20T15:10:00Z,0,5,10",
+                "Hall,2,Region,2026-11-20T22:40:00Z,0,4,40",
+                "Hall,2,Region,2026-11-21T04:15:00Z,0,3,50",
+                "Hall,2,Region,2026-11-21T04:45:00Z,0,2,5",
+                "Hall,2,Region,2026-11-21T07:05:00Z,0,1,60");
+            OpenHost("Hall", "2026-11-20T14:00:00Z", "2026-11-21T08:00:00Z", Regional, Daily);
+
+            var data = Search();
+            Assert.Equal(19, data.ChartDatas[0].Count);
+            Assert.Equal(Expected("MM/dd HH:mm", "2026-11-20T15:00:00Z", 5, "2026-11-21T04:00:00Z", 2), Points(data.ChartDatas[0].Where(p => p.Value != 0)));
+            Assert.Equal(Expected("MM/dd HH:mm", "2026-11-20T22:00:00Z", 4, "2026-11-21T04:00:00Z", 3, "2026-11-21T07:00:00Z", 1), Points(data.ChartDatas[1].Where(p => p.Value != 0)));
+        }
+
+        [Fact]
+        public void RegionalMonthlySearchAcrossAMonthBoundaryFillsEachDayOfTheRange()
+        {
+            StartCamera(
+                "Hall,2,Region,2026-11-25T10:00:00Z,0,4,40",
+                "Hall,2,Region,2026-12-02T09:00:00Z,0,6,10",
+                "Hall,2,Region,2026-12-02T15:00:00Z,0,2,35");
+            OpenHost("Hall", "2026-11-20T00:00:00Z", "2026-12-05T00:00:00Z", Regional, Monthly);
+
+            var data = Search();
+            Assert.Equal(16, data.ChartDatas[0].Count);
+            Assert.Equal(Expected("MM/dd", "2026-12-02T00:00:00Z", 6), Points(data.ChartDatas[0].Where(p => p.Value != 0)));
+            Assert.Equal(Expected("MM/dd", "2026-11-25T00:00:00Z", 4, "2026-12-02T00:00:00Z", 2), Points(data.ChartDatas[1].Where(p => p.Value != 0)));
         }
 
         [Fact]
