@@ -433,8 +433,10 @@ namespace DHPeopleCounting.Client
                     {
                         // The last page must have at least one point. If not, the search ends with
                         // a "no data" notice, and for the regional rule the second pass is not
-                        // started.
-                        if (receiveMsg.Body.GetPeopleCountResultResponse.ResultList == null || receiveMsg.Body.GetPeopleCountResultResponse.ResultList.Length < 1)
+                        // started. An empty second regional pass only means that nobody stayed as
+                        // long as the residence time, so its zero-valued slots are kept.
+                        if ((receiveMsg.Body.GetPeopleCountResultResponse.ResultList == null || receiveMsg.Body.GetPeopleCountResultResponse.ResultList.Length < 1)
+                            && (_isNeedSearchAgain || receiveMsg.Body.GetPeopleCountResultResponse.RuleType != DeviceMessageXML.PeopleCountMetadata.RuleTypeRegional))
                         {
                             SendClearChartMessage();
                             EnableButton();

@@ -182,6 +182,13 @@ namespace DHPeopleCounting.Tests
             Assert.Equal(3, data.ChartDatas[0].Count);
             Assert.Equal(Expected("MM/dd HH:mm", "2026-11-20T09:00:00Z", 5, "2026-11-20T10:00:00Z", 2), Points(data.ChartDatas[0].Where(p => p.Value != 0)));
             Assert.Equal(Expected("MM/dd HH:mm", "2026-11-20T09:00:00Z", 3, "2026-11-20T10:00:00Z", 4), Points(data.ChartDatas[1].Where(p => p.Value != 0)));
+
+            // Nobody stayed 60 s: the second pass finds nothing, and all stayed under it.
+            SetRange("2026-11-20T09:00:00Z", "2026-11-20T10:00:00Z");
+            Find<ComboBox>("residenceTimeCbx").SelectedIndex = 2;
+            data = Search();
+            Assert.Equal(Expected("MM/dd HH:mm", "2026-11-20T09:00:00Z", 8), Points(data.ChartDatas[0].Where(p => p.Value != 0)));
+            Assert.Empty(data.ChartDatas[1].Where(p => p.Value != 0));
         }
 
         [Fact]
