@@ -87,13 +87,13 @@ namespace DHPeopleCounting.Client
 
         private void selectCameraButton_Click(object sender, EventArgs e)
         {
-            ItemPickerForm itemPickerWpf = new ItemPickerForm();
-            itemPickerWpf.KindFilter = Kind.Camera;
-            itemPickerWpf.AutoAccept = true;
-            itemPickerWpf.Init(Configuration.Instance.GetItems(ItemHierarchy.SystemDefined));
-            if (itemPickerWpf.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+            ItemPickerForm itemPickerForm = new ItemPickerForm();
+            itemPickerForm.KindFilter = Kind.Camera;
+            itemPickerForm.AutoAccept = true;
+            itemPickerForm.Init(Configuration.Instance.GetItems(ItemHierarchy.SystemDefined));
+            if (itemPickerForm.ShowDialog() == System.Windows.Forms.DialogResult.OK)
             {
-                _selectedCamera = itemPickerWpf.SelectedItem;
+                _selectedCamera = itemPickerForm.SelectedItem;
                 selectCameraButton.Text = _selectedCamera.Name;
             }
         }
@@ -572,8 +572,8 @@ namespace DHPeopleCounting.Client
                         // The chart view receives the residence time, the axis title and the
                         // ordered series together in one message.
                         var data = new PluginIntenalData.PeopleCountData(residenceTimeByte, axisXTitle, chartDatas);
-                        var message2 = new VideoOS.Platform.Messaging.Message(DHPeopleCountingDefinition.SearchPeopleCountData, data);
-                        EnvironmentManager.Instance.SendMessage(message2);
+                        var chartDataMessage = new VideoOS.Platform.Messaging.Message(DHPeopleCountingDefinition.SearchPeopleCountData, data);
+                        EnvironmentManager.Instance.SendMessage(chartDataMessage);
                         
                         // Blocks the thread handling this reply for 300 ms before turning the
                         // button back on.
@@ -626,8 +626,8 @@ namespace DHPeopleCounting.Client
         {
             // Uses the same message id as a result but carries no data. The chart view receives
             // this when a search ends without results.
-            var data = new VideoOS.Platform.Messaging.Message(DHPeopleCountingDefinition.SearchPeopleCountData);
-            EnvironmentManager.Instance.SendMessage(data);
+            var clearChartMessage = new VideoOS.Platform.Messaging.Message(DHPeopleCountingDefinition.SearchPeopleCountData);
+            EnvironmentManager.Instance.SendMessage(clearChartMessage);
         }
     }
 }
