@@ -108,7 +108,7 @@ namespace DHPeopleCounting.Client
             base.Init();
             // Device replies arrive as messages, not as return values, so all of the search's
             // paging happens in DeviceResponseReceiver.
-            _messageRegistrationObjects.Add(EnvironmentManager.Instance.RegisterReceiver(DeviceResponseReceiver, new MessageIdFilter("Control.DriverResponse")));
+            _messageRegistrationObjects.Add(EnvironmentManager.Instance.RegisterReceiver(DeviceResponseReceiver, new MessageIdFilter(MessageId.Control.DriverResponse)));
 
             // The settings are kept in static fields by Close. A fresh instance therefore shows
             // the last camera, range and options used in this client session.
